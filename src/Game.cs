@@ -224,13 +224,15 @@ namespace RollAndJump
 
         private void SaveScore()
         {
-            IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication();
-            using (IsolatedStorageFileStream file = new IsolatedStorageFileStream("highscore.dat", FileMode.Create, store))
+            using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication())
             {
-                using (StreamWriter writer = new StreamWriter(file))
+                using (IsolatedStorageFileStream file = new IsolatedStorageFileStream("highscore.dat", FileMode.Create, store))
                 {
-                    // The score is stored as one text line, overwriting any earlier file.
-                    writer.WriteLine(score.ToString());
+                    using (StreamWriter writer = new StreamWriter(file))
+                    {
+                        // The score is stored as one text line, overwriting any earlier file.
+                        writer.WriteLine(score.ToString());
+                    }
                 }
             }
         }
