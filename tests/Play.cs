@@ -38,14 +38,16 @@ namespace RollAndJump.Tests
         /// </summary>
         public static Game Start(string savedBest)
         {
-            IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication();
-            if (store.FileExists("highscore.dat"))
-                store.DeleteFile("highscore.dat");
-            if (savedBest != null)
+            using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication())
             {
-                using (StreamWriter writer = new StreamWriter(store.CreateFile("highscore.dat")))
+                if (store.FileExists("highscore.dat"))
+                    store.DeleteFile("highscore.dat");
+                if (savedBest != null)
                 {
-                    writer.WriteLine(savedBest);
+                    using (StreamWriter writer = new StreamWriter(store.CreateFile("highscore.dat")))
+                    {
+                        writer.WriteLine(savedBest);
+                    }
                 }
             }
             Game game = new Game();
@@ -87,10 +89,12 @@ namespace RollAndJump.Tests
 
         public static string SavedBest()
         {
-            IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication();
-            using (StreamReader reader = new StreamReader(store.OpenFile("highscore.dat", FileMode.Open)))
+            using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication())
             {
-                return reader.ReadLine();
+                using (StreamReader reader = new StreamReader(store.OpenFile("highscore.dat", FileMode.Open)))
+                {
+                    return reader.ReadLine();
+                }
             }
         }
 
