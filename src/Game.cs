@@ -153,9 +153,7 @@ namespace RollAndJump
                     {
                         if (touches.Count > 0)
                         {
-                            TouchLocation tl = touches[0];
-
-                            if (tl.State == TouchLocationState.Pressed)
+                            if (touches[0].State == TouchLocationState.Pressed)
                             {
                                 // The touch point becomes a 1x1 rectangle so that Intersects works
                                 // as a point-in-rectangle test.
